@@ -21,14 +21,9 @@ namespace XLabs.Forms.Controls
     }
 }
 
-namespace XLabs.Forms.Charting
-{
-    public enum ChartType { Bar, Pie, NewBar }
-}
-
 namespace XLabs.Forms.Charting.Controls
 {
-    using XLabs.Forms.Charting;
+    public enum ChartType { Bar, Pie, NewBar }
 
     public class DataPoint
     {
@@ -51,7 +46,11 @@ namespace XLabs.Forms.Charting.Controls
         public IList<Series> Series { get; } = new List<Series>();
     }
 
-    public class ChartNew : Chart
+}
+
+namespace XLabs.Forms.Charting
+{
+    public class ChartNew : Controls.Chart
     {
         public void DrawChart() { }
     }

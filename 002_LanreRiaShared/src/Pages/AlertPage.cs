@@ -60,7 +60,7 @@ namespace LanreRia.Shared.Pages
             _root = root;
 
             Title = AppResource.AlertPage_title;
-            SetBinding(IconProperty,
+            this.SetBinding(IconProperty,
                  "Icon");
 
             var sl = new StackLayout();

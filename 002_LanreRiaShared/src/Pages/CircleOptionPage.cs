@@ -44,7 +44,7 @@ namespace LanreRia.Shared.Pages
             circlePage = page;
 
             Title = AppResource.CircleOptionPage_title;
-            SetBinding(IconProperty, "Icon");
+            this.SetBinding(IconProperty, "Icon");
 
             #region GUI
 

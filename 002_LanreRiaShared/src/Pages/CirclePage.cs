@@ -30,7 +30,7 @@ namespace LanreRia.Shared.Pages
             }
             
             SetValue(TitleProperty, AppResource.CirclePage_title);
-            SetBinding(IconProperty, "Icon");
+            this.SetBinding(IconProperty, "Icon");
 
             var mainLayout = new StackLayout();
 

@@ -31,7 +31,7 @@ namespace LanreRia.Shared.Pages
             _root = main;
 
             SetValue(Page.TitleProperty, Services.Resources.AppResource.NotiPage_title);
-            SetBinding(Page.IconProperty, "Icon");
+            this.SetBinding(Page.IconProperty, "Icon");
 
             list = new ListView();
             list.HasUnevenRows = true;

@@ -80,7 +80,7 @@ namespace LanreRia.Shared.Pages
             _main = main;
 
             SetValue(Page.TitleProperty, Services.Resources.AppResource.Menu_wall);
-            SetBinding(Page.IconProperty, "Icon");
+            this.SetBinding(Page.IconProperty, "Icon");
 
             stackContent.BackgroundColor = Color.FromHex("E4E4E4");
 
@@ -248,7 +248,7 @@ namespace LanreRia.Shared.Pages
             // With nothing held, the first page is requested without an anchor.
             if (this.Models.Count == 0)
             {
-                models = await wallService.GetWall(circleid: CircleId, IsDown: true, size: Constants.PageLimit);
+                models = await wallService.GetWall(CircleId, true, null, Constants.PageLimit);
             }
             else
             {
@@ -263,7 +263,7 @@ namespace LanreRia.Shared.Pages
                     CurrentId = this.Models[0].WallId;
                 }
 
-                models = await wallService.GetWall(circleid: CircleId, size: Constants.PageLimit, nextId: CurrentId, IsDown: isDown);
+                models = await wallService.GetWall(CircleId, isDown, CurrentId, Constants.PageLimit);
             }
 
             Binding(models, isDown);
