@@ -158,7 +158,11 @@ namespace LanreRia.Host
                 ((IPageController)page).SendDisappearing();
             shown = now;
             foreach (var page in now)
+            {
+                // A page holds its alerts until its platform is enabled.
+                page.IsPlatformEnabled = true;
                 ((IPageController)page).SendAppearing();
+            }
             return true;
         }
 
@@ -210,6 +214,12 @@ namespace LanreRia.Host
                 case CheckBox c: line = $"[{Target(c)}] checkbox: {(c.IsChecked ? "checked" : "unchecked")}"; break;
                 case Label l when !string.IsNullOrWhiteSpace(l.Text): line = (tappable ? $"[{Target(l)}] link: " : "") + l.Text.Replace("\n", " "); break;
                 case Image i when tappable: line = $"[{Target(i)}] image: {i.Source}"; break;
+                case Shared.Pages.CustomMapView map:
+                    // The map draws nothing: it lists its pins and places, and "tap N lat,lng" clicks it at a position.
+                    text.AppendLine($"{indent}[{Target(map)}] map at {map.VisibleRegion?.Center}: " + string.Join("; ", map.Pins.Select(p => "pin " + p.Label)));
+                    foreach (var place in map.Places ?? new List<Services.Models.Result>())
+                        text.AppendLine($"{indent}  [{Target((map, place))}] place: {place.name}");
+                    return;
                 case ListView list:
                     foreach (var item in list.ItemsSource?.Cast<object>() ?? new object[0])
                     {
@@ -249,11 +259,15 @@ namespace LanreRia.Host
                     if (!shown.Last().SendBackButtonPressed() && !shown[0].SendBackButtonPressed() && modals.Count > 0)
                         PopModalAsync();
                     break;
+                case "tap" when target is Shared.Pages.CustomMapView map:
+                    var at = parts[2].Split(',');
+                    map.MapClick(new Xamarin.Forms.Maps.Position(double.Parse(at[0], CultureInfo.InvariantCulture), double.Parse(at[1], CultureInfo.InvariantCulture)));
+                    break;
                 case "tap": Tap(target); break;
                 case "type" when target is InputView input: input.Text = parts.ElementAtOrDefault(2) ?? ""; break;
                 case "enter" when target is Entry entry: entry.SendCompleted(); break;
                 case "pick" when target is Picker picker: picker.SelectedIndex = int.Parse(parts[2]) - 1; break;
-                default: Console.WriteLine("? commands: tap N | type N text | enter N | pick N k | ok | cancel | choose k | back | quit"); break;
+                default: Console.WriteLine("? commands: tap N | tap N lat,lng (map) | type N text | enter N | pick N k | ok | cancel | choose k | back | quit"); break;
             }
         }
 
@@ -279,6 +293,9 @@ namespace LanreRia.Host
                 case View v:
                     foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                         g.SendTapped(v);
+                    break;
+                case ValueTuple<Shared.Pages.CustomMapView, Services.Models.Result> marker:
+                    marker.Item1.MarkerClick(new Xamarin.Forms.Maps.Position(marker.Item2.geometry.location.lat, marker.Item2.geometry.location.lng), marker.Item2.place_id);
                     break;
                 case ValueTuple<ListView, object, Cell> row:
                     var items = row.Item1.ItemsSource.Cast<object>().ToList();
