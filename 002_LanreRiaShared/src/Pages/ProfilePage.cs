@@ -210,11 +210,9 @@ namespace LanreRia.Shared.Pages
 			// selectPicture only starts the picker. The chosen image arrives later through the
 			// ImageSelected event, which hands it on to imageSelected.
 			var pickImageService = DependencyService.Get<IPickImageService> ();
+			pickImageService.ImageSelected -= imageSelected;
+			pickImageService.ImageSelected += imageSelected;
 			pickImageService.selectPicture ();
-
-			pickImageService.ImageSelected += (object o, ImageSourceEventArgs imageSourceEventArgs) => {
-				imageSelected(o,imageSourceEventArgs);
-			};
 			
 		}
 
@@ -306,7 +304,7 @@ namespace LanreRia.Shared.Pages
 				}
 				bm.LockPixels ();
 				// The file is written to the app's personal folder under photoname.
-				using (var fileOutputStream = new System.IO.FileStream (Path.Combine (System.Environment.GetFolderPath (Environment.SpecialFolder.Personal), photoname), System.IO.FileMode.OpenOrCreate)) {
+				using (var fileOutputStream = new System.IO.FileStream (Path.Combine (System.Environment.GetFolderPath (Environment.SpecialFolder.Personal), photoname), System.IO.FileMode.Create)) {
 					bm.Compress (Android.Graphics.Bitmap.CompressFormat.Png, 100, fileOutputStream);
 				}
 			}
@@ -338,7 +336,7 @@ namespace LanreRia.Shared.Pages
 
 			}
 			bm.LockPixels ();
-			using (var fileOutputStream = new System.IO.FileStream (Path.Combine (System.Environment.GetFolderPath (Environment.SpecialFolder.Personal), photoname), System.IO.FileMode.OpenOrCreate)) {
+			using (var fileOutputStream = new System.IO.FileStream (Path.Combine (System.Environment.GetFolderPath (Environment.SpecialFolder.Personal), photoname), System.IO.FileMode.Create)) {
 				bm.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, fileOutputStream);
 			}
 

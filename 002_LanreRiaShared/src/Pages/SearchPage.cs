@@ -132,8 +132,10 @@ namespace LanreRia.Shared.Pages
 
             // Adds one button per place type. The button text is the type name, which
             // BtnType_Clicked later uses to find the type again.
+            pickerType.Items.Add("All");
             foreach(var x in placeType)
             {
+                pickerType.Items.Add(x.name);
 
                 var btn = new Button();
                 btn.Text = x.name;
@@ -175,6 +177,7 @@ namespace LanreRia.Shared.Pages
             stackOutSide.Children.Add(list);
             stackOutSide.Children.Add(ai);
             stackOutSide.Children.Add(scrollView);
+            stackOutSide.Children.Add(htp);
             Content = stackOutSide;
 
         }
@@ -202,6 +205,7 @@ namespace LanreRia.Shared.Pages
 
             }
             catch { 
+                IsBusy = false;
             }
         }
 

@@ -60,6 +60,7 @@ namespace LanreRia.Shared.Pages
 				var tapGestureRecognizer = new TapGestureRecognizer ();
 				tapGestureRecognizer.Tapped += TapCircle_Tapped;
 				circleOptions.GestureRecognizers.Add(tapGestureRecognizer);
+				stack.Children.Add(circleOptions);
 			}
 			catch(Exception) {
 				throw;
@@ -161,9 +162,8 @@ namespace LanreRia.Shared.Pages
 
 		async void TapCircle_Tapped(object sender, EventArgs e)
 		{
-			// The page passes itself and true to CirclePage and sets the new page's Icon to
-			// list.png.
-			var circlePage = new CirclePage (this, true) { Icon = "list.png" };		
+			// The root page is handed on, so that choosing a circle makes it current there.
+			var circlePage = new CirclePage (Root, true) { Icon = "list.png" };		
 			await Navigation.PushAsync (circlePage);
 		}
 
