@@ -34,7 +34,7 @@ namespace LanreRia.Host
         readonly Dictionary<object, Cell> cells = new Dictionary<object, Cell>();
         List<Page> shown = new List<Page>();
         Thread mainThread;
-        int httpInFlight;
+        int httpInFlight, asyncVoids;
         public Application App { get; private set; }
         public bool Quit { get; private set; }
 
@@ -71,12 +71,14 @@ namespace LanreRia.Host
         public void Do(Action action)
         {
             RunAndWait(action);
-            for (int quiet = 0; quiet < 3;)
+            // An async void handler still running counts as unsettled, unless it waits on an alert or for long.
+            var until = DateTime.Now.AddSeconds(5);
+            for (int quiet = 0; quiet < 3 && !Quit;)
             {
                 Thread.Sleep(30);
                 bool changed = false;
                 RunAndWait(() => changed = UpdateShown());
-                quiet = !changed && Idle ? quiet + 1 : 0;
+                quiet = !changed && Idle && (Volatile.Read(ref asyncVoids) == 0 || alerts.Count > 0 || DateTime.Now > until) ? quiet + 1 : 0;
             }
         }
 
@@ -88,10 +90,13 @@ namespace LanreRia.Host
         }
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+        public override void OperationStarted() => Interlocked.Increment(ref asyncVoids);
+        public override void OperationCompleted() => Interlocked.Decrement(ref asyncVoids);
 
         void Start()
         {
             Device.PlatformServices = new Platform(this);
+            Device.Info = new Screen();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<IDeserializer, PropertiesFile>();
             DependencyService.Register<ILocationService, SettingLocation>();
@@ -214,6 +219,9 @@ namespace LanreRia.Host
                 case CheckBox c: line = $"[{Target(c)}] checkbox: {(c.IsChecked ? "checked" : "unchecked")}"; break;
                 case Label l when !string.IsNullOrWhiteSpace(l.Text): line = (tappable ? $"[{Target(l)}] link: " : "") + l.Text.Replace("\n", " "); break;
                 case Image i when tappable: line = $"[{Target(i)}] image: {i.Source}"; break;
+                case Refractored.XamForms.PullToRefresh.PullToRefreshLayout pull: line = $"[{Target(pull)}] pull to refresh"; break;
+                case ScrollView scroll when scroll.Orientation == ScrollOrientation.Vertical: line = $"[{Target(scroll)}] scroll"; break;
+                case View v when tappable: line = $"[{Target(v)}] tap area"; break;
                 case Shared.Pages.CustomMapView map:
                     // The map draws nothing: it lists its pins and places, and "tap N lat,lng" clicks it at a position.
                     text.AppendLine($"{indent}[{Target(map)}] map at {map.VisibleRegion?.Center}: " + string.Join("; ", map.Pins.Select(p => "pin " + p.Label)));
@@ -264,10 +272,11 @@ namespace LanreRia.Host
                     map.MapClick(new Xamarin.Forms.Maps.Position(double.Parse(at[0], CultureInfo.InvariantCulture), double.Parse(at[1], CultureInfo.InvariantCulture)));
                     break;
                 case "tap": Tap(target); break;
+                case "scroll" when target is ScrollView scroll: scroll.SetScrolledPosition(0, scroll.ContentSize.Height - scroll.Height); break;
                 case "type" when target is InputView input: input.Text = parts.ElementAtOrDefault(2) ?? ""; break;
                 case "enter" when target is Entry entry: entry.SendCompleted(); break;
                 case "pick" when target is Picker picker: picker.SelectedIndex = int.Parse(parts[2]) - 1; break;
-                default: Console.WriteLine("? commands: tap N | tap N lat,lng (map) | type N text | enter N | pick N k | ok | cancel | choose k | back | quit"); break;
+                default: Console.WriteLine("? commands: tap N | tap N lat,lng (map) | scroll N (to the end) | type N text | enter N | pick N k | ok | cancel | choose k | back | quit"); break;
             }
         }
 
@@ -285,6 +294,7 @@ namespace LanreRia.Host
             switch (target)
             {
                 case Button b: ((IButtonController)b).SendClicked(); break;
+                case Refractored.XamForms.PullToRefresh.PullToRefreshLayout pull: pull.RefreshCommand?.Execute(null); break;
                 case ToolbarItem t: ((IMenuItemController)t).Activate(); break;
                 case MasterDetailPage md: md.IsPresented = !md.IsPresented; break;
                 case Page tab when tab.Parent is TabbedPage tabs: tabs.CurrentPage = tab; break;
@@ -304,7 +314,8 @@ namespace LanreRia.Host
             }
         }
 
-        // Counts the HTTP requests in flight, so that the host knows when the app has settled.
+        // Counts the HTTP requests in flight, and a short while after each for its body to be read, so that the host
+        // knows when the app has settled.
         public void OnNext(DiagnosticListener listener)
         {
             if (listener.Name == "HttpHandlerDiagnosticListener")
@@ -313,7 +324,7 @@ namespace LanreRia.Host
         public void OnNext(KeyValuePair<string, object> e)
         {
             if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref httpInFlight);
-            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref httpInFlight);
+            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Task.Delay(200).ContinueWith(_ => Interlocked.Decrement(ref httpInFlight));
         }
         public void OnCompleted() { }
         public void OnError(Exception error) { }
@@ -342,6 +353,13 @@ namespace LanreRia.Host
             public string RuntimePlatform => Device.Android;
             public void QuitApplication() => host.Quit = true;
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
+        }
+
+        class Screen : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(720, 1280);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 2;
         }
 
         class SystemResources : ISystemResourcesProvider

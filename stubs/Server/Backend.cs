@@ -16,6 +16,7 @@ using LanreRia.Services.Models;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 
 namespace LanreRia.Server
 {
@@ -65,13 +66,14 @@ namespace LanreRia.Server
         readonly Dictionary<int, int> groupOf = new EvaluationRepository().ToDictionary(e => e.EvaluationId, e => e.GroupId);
         readonly Random random = new Random();
 
-        public static WebApplication Create(string[] args)
+        public static WebApplication Create(string[] args, Backend backend)
         {
             var builder = WebApplication.CreateBuilder(args);
             if (builder.Configuration["urls"] == null)
                 builder.WebHost.UseUrls("http://127.0.0.1:5080");
+            builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
-            new Backend().Seed().Map(app);
+            backend.Seed().Map(app);
             return app;
         }
 
