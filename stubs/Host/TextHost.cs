@@ -261,7 +261,7 @@ namespace LanreRia.Host
             var target = n >= 1 && n <= targets.Count ? targets[n - 1] : null;
             switch (parts[0])
             {
-                case "quit": Quit = true; break;
+                case "quit": App.SendSleep(); Quit = true; break;
                 case "ok": case "cancel": case "choose": Answer(parts[0] == "choose" ? parts.ElementAtOrDefault(1) : parts[0]); break;
                 case "back":
                     if (!shown.Last().SendBackButtonPressed() && !shown[0].SendBackButtonPressed() && modals.Count > 0)
@@ -343,7 +343,7 @@ namespace LanreRia.Host
             public Color GetNamedColor(string name) => Color.Default;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
             public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => await new System.Net.Http.HttpClient().GetStreamAsync(uri, cancellationToken);
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore();
             public void OpenUriAction(Uri uri) => Console.WriteLine("[browser] " + uri);
             public void StartTimer(TimeSpan interval, Func<bool> callback)
             {
@@ -360,6 +360,19 @@ namespace LanreRia.Host
             public override Size PixelScreenSize => new Size(720, 1280);
             public override Size ScaledScreenSize => new Size(360, 640);
             public override double ScalingFactor => 2;
+        }
+
+        /// <summary>The app's storage (Forms caches downloaded images there), in a temporary folder.</summary>
+        class FolderStore : IIsolatedStorageFile
+        {
+            static readonly string Root = Directory.CreateTempSubdirectory("lanreria-store").FullName;
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Path.Combine(Root, path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(Root, path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(Root, path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Path.Combine(Root, path)));
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Path.Combine(Root, path), mode, access, share));
         }
 
         class SystemResources : ISystemResourcesProvider
