@@ -218,7 +218,7 @@ namespace LanreRia.Host
                 case Switch s: line = $"[{Target(s)}] switch: {(s.IsToggled ? "on" : "off")}"; break;
                 case CheckBox c: line = $"[{Target(c)}] checkbox: {(c.IsChecked ? "checked" : "unchecked")}"; break;
                 case Label l when !string.IsNullOrWhiteSpace(l.Text): line = (tappable ? $"[{Target(l)}] link: " : "") + l.Text.Replace("\n", " "); break;
-                case Image i when tappable: line = $"[{Target(i)}] image: {i.Source}"; break;
+                case Image i when tappable || i.Source is UriImageSource: line = (tappable ? $"[{Target(i)}] " : "") + $"image: {i.Source}"; break;
                 case Refractored.XamForms.PullToRefresh.PullToRefreshLayout pull: line = $"[{Target(pull)}] pull to refresh"; break;
                 case ScrollView scroll when scroll.Orientation == ScrollOrientation.Vertical: line = $"[{Target(scroll)}] scroll"; break;
                 case View v when tappable: line = $"[{Target(v)}] tap area"; break;
