@@ -180,7 +180,7 @@ namespace LanreRia.Host
             text.AppendLine("==== " + string.Join(" > ", pages.Select(p => p.Title).Where(t => !string.IsNullOrEmpty(t))));
             var bar = pages.OfType<NavigationPage>().Select(n => n.CurrentPage).SelectMany(p => p.ToolbarItems.Concat(p is MasterDetailPage md ? md.Detail.ToolbarItems : new List<ToolbarItem>())).ToList();
             foreach (var item in bar)
-                text.AppendLine($"  [{Target(item)}] toolbar: {item.Text ?? item.IconImageSource?.ToString()}");
+                text.AppendLine($"  [{Target(item)}] toolbar: {item.Text} {item.IconImageSource}");
             foreach (var md in pages.OfType<MasterDetailPage>())
                 text.AppendLine($"  [{Target(md)}] {(md.IsPresented ? "close menu" : "menu")}");
             foreach (var tabs in pages.OfType<TabbedPage>())
@@ -239,6 +239,8 @@ namespace LanreRia.Host
                         var row = new StringBuilder();
                         if (cell is TextCell tc)
                             row.Append(tc.Text + (string.IsNullOrEmpty(tc.Detail) ? "" : " - " + tc.Detail));
+                        else if (cell is ViewCell vc0)
+                            row.Append(vc0.View.Descendants().OfType<Label>().FirstOrDefault(l => !string.IsNullOrEmpty(l.Text))?.Text);
                         text.AppendLine($"{indent}[{Target((list, item, cell))}] row: {row}");
                         if (cell is ViewCell vc)
                             Describe(vc.View, text, indent + "    ");

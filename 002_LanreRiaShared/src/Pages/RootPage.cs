@@ -369,6 +369,7 @@ namespace LanreRia.Shared.Pages
                     editor.PutString("username_aaa", "");
                     editor.PutString("password_aaa", "");
                     editor.Apply();
+                    currentCircleId = Guid.Empty;
 
                     LoginPage p = new LoginPage(this);
 
