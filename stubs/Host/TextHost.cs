@@ -236,14 +236,12 @@ namespace LanreRia.Host
                             cell = cells[item] = (list.ItemTemplate?.CreateContent() as Cell) ?? new TextCell { Text = item.ToString() };
                             cell.BindingContext = item;
                         }
-                        var row = new StringBuilder();
-                        if (cell is TextCell tc)
-                            row.Append(tc.Text + (string.IsNullOrEmpty(tc.Detail) ? "" : " - " + tc.Detail));
-                        else if (cell is ViewCell vc0)
-                            row.Append(vc0.View.Descendants().OfType<Label>().FirstOrDefault(l => !string.IsNullOrEmpty(l.Text))?.Text);
+                        var cellView = (cell as ViewCell)?.View;
+                        var row = cell is TextCell tc ? tc.Text + (string.IsNullOrEmpty(tc.Detail) ? "" : " - " + tc.Detail)
+                            : cellView?.Descendants().OfType<Label>().FirstOrDefault(l => !string.IsNullOrEmpty(l.Text))?.Text;
                         text.AppendLine($"{indent}[{Target((list, item, cell))}] row: {row}");
-                        if (cell is ViewCell vc)
-                            Describe(vc.View, text, indent + "    ");
+                        if (cellView != null)
+                            Describe(cellView, text, indent + "    ");
                     }
                     return;
             }
@@ -368,13 +366,14 @@ namespace LanreRia.Host
         class FolderStore : IIsolatedStorageFile
         {
             static readonly string Root = Directory.CreateTempSubdirectory("lanreria-store").FullName;
-            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Path.Combine(Root, path)));
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(Root, path)));
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(Root, path)));
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Path.Combine(Root, path)));
+            static string Full(string path) => Path.Combine(Root, path);
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Full(path)));
             public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
             public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
-                Task.FromResult<Stream>(new FileStream(Path.Combine(Root, path), mode, access, share));
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         class SystemResources : ISystemResourcesProvider
