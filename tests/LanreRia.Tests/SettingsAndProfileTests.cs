@@ -1,0 +1,48 @@
+using LanreRia.Services.Resources;
+using Xunit;
+
+namespace LanreRia.Tests
+{
+    public class SettingsAndProfileTests
+    {
+        [Fact]
+        public void ChosenLanguageIsSetAndKeptForTheNextStart()
+        {
+            using var app = new AppDriver();
+            app.LogInToMap();
+            app.Tap("menu");
+            app.Tap("row: Setting");
+            app.Tap("link: Language");
+            app.Choose("Vietnamese");
+            Assert.Equal("vi-VN", AppResource.Culture.Name);
+            app.Tap("link: Language");
+            app.Choose("English");
+            Assert.Equal("en-US", AppResource.Culture.Name);
+            AppResource.Culture = null;
+            app.Quit();
+            app.Start();
+            Assert.Equal("en-US", AppResource.Culture.Name);
+        }
+
+        [Fact]
+        public void ProfileIsSavedWithANewNameAndAvatar()
+        {
+            using var app = new AppDriver();
+            app.LogInToMap();
+            app.Tap("menu");
+            app.Tap("row: Profile");
+            app.Tap("button: Profile");
+            app.Type("'Full name'", "");
+            app.Tap("toolbar: Save");
+            app.Answer("Please input full name");
+            app.Type("'Full name'", "Alice Tran");
+            app.PhotoFile();
+            app.Tap("Change Avatar");
+            app.Tap("toolbar: Save");
+            Assert.Contains("==== Account Setting", app.Screen);
+            var alice = app.Backend.Users[0];
+            Assert.Equal("Alice Tran", alice.FullName);
+            Assert.Equal(29, app.Backend.Files[alice.Avatar].Length);
+        }
+    }
+}
