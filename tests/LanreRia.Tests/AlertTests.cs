@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Xunit;
 
 namespace LanreRia.Tests
@@ -27,20 +25,13 @@ namespace LanreRia.Tests
             app.Type("'Phone Number'", "0912345678");
             app.Tap("toolbar: Save");
             Assert.Equal("0912345678", app.Backend.Users[0].Emergency.PhoneNumber);
-            var output = Console.Out;
-            var calls = new StringWriter();
-            Console.SetOut(calls);
-            try
+            var calls = app.Printed(() =>
             {
                 app.Tap("CALL FAMILY");
                 app.Tap("CALL 113");
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
-            Assert.Contains("[call] 0912345678", calls.ToString());
-            Assert.Contains("[call] 113", calls.ToString());
+            });
+            Assert.Contains("[call] 0912345678", calls);
+            Assert.Contains("[call] 113", calls);
         }
     }
 }

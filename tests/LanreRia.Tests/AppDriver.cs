@@ -85,6 +85,18 @@ namespace LanreRia.Tests
 
         public string Tap(string text, int skip = 0) => Do("tap " + Find(text, skip));
         public string Type(string placeholder, string value) => Do($"type {Find(placeholder)} {value}");
+        public string TapMap(string latLng) => Do($"tap {Find("map at")} {latLng}");
+
+        /// <summary>What the host prints to the console (opened links, calls) while the steps run.</summary>
+        public string Printed(Action steps)
+        {
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try { steps(); }
+            finally { Console.SetOut(console); }
+            return printed.ToString();
+        }
 
         /// <summary>Answers the alert on screen after checking its text.</summary>
         public string Answer(string expected, string answer = "ok")

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace LanreRia.Tests
@@ -12,18 +9,14 @@ namespace LanreRia.Tests
         {
             using var app = new AppDriver();
             app.LogInToMap();
-            var printed = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(printed);
-            try
+            var printed = app.Printed(() =>
             {
                 app.Tap("menu");
                 app.Tap("row: How to use");
                 app.Tap("row: Share");
-            }
-            finally { Console.SetOut(console); }
-            Assert.Contains(Shared.Helpers.Urls.HelpUrl, printed.ToString());
-            Assert.Contains(Shared.Helpers.Urls.InstallUrl, printed.ToString());
+            });
+            Assert.Contains(Shared.Helpers.Urls.HelpUrl, printed);
+            Assert.Contains(Shared.Helpers.Urls.InstallUrl, printed);
             app.Tap("row: Setting");
             Assert.Contains("link: Safety Score Option", app.Screen);
             app.Do("back");
@@ -43,7 +36,7 @@ namespace LanreRia.Tests
             using var app = new AppDriver();
             app.LogInToMap("bob@example.com", "bob123");
             Assert.Contains("place: Long Chau Pharmacy", app.Screen);
-            app.Do($"tap {app.Find("map at")} 21.0035,105.8420");
+            app.TapMap("21.0035,105.8420");
             Assert.Contains("12 Giai Phong, Hanoi", app.Screen);
             Assert.Contains("Visit 1: well lit", app.Screen);
         }

@@ -10,7 +10,7 @@ namespace LanreRia.Tests
         {
             using var app = new AppDriver();
             app.LogInToMap();
-            app.Do($"tap {app.Find("map at")} 21.0035,105.8420");
+            app.TapMap("21.0035,105.8420");
             Assert.Contains("Long Chau Pharmacy", app.Screen);
             app.Tap("smile.png");
             app.Type("editor:", "Kind staff");
@@ -23,7 +23,7 @@ namespace LanreRia.Tests
             var rating = app.Backend.Ratings.First(r => r.Comment == "Kind staff");
             Assert.Equal(1, rating.UserId);
             Assert.NotEmpty(rating.Files);
-            app.Do($"tap {app.Find("map at")} 21.0035,105.8420");
+            app.TapMap("21.0035,105.8420");
             Assert.Contains("Alice Nguyen", app.Screen);
             app.Tap("tap area");
             Assert.Contains("==== Quality of Services", app.Screen);
@@ -41,7 +41,7 @@ namespace LanreRia.Tests
             app.Tap("checkbox: unchecked");
             app.Do("back");
             app.Do("back");
-            app.Do($"tap {app.Find("map at")} 21.0035,105.8420");
+            app.TapMap("21.0035,105.8420");
             app.Tap("smile.png");
             app.Tap("SUBMIT");
             app.Choose("Public");
@@ -58,7 +58,7 @@ namespace LanreRia.Tests
             app.Tap("SUBMIT");
             app.Answer("Your ask has sent!");
             Assert.Contains(app.Backend.Received, r => r is Models.RequestAttachModels m && m.Birthday == "28/02/1990" && m.Gender == "Female");
-            app.Do($"tap {app.Find("map at")} 21.0035,105.8420");
+            app.TapMap("21.0035,105.8420");
             app.Tap("smile.png");
             app.Tap("SUBMIT");
             app.Choose("Public");
