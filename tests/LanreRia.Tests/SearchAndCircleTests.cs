@@ -15,6 +15,10 @@ namespace LanreRia.Tests
             app.Tap("row: Pho Thin - 13 Lo Duc, Hanoi");
             Assert.Contains("tab: Alerts (shown)", app.Screen);
             Assert.Contains("map at 21.018, 105.855", app.Screen);
+            app.Tap("abc_ic_search");
+            app.Tap("button: Hospitals");
+            Assert.Contains("tab: Alerts (shown)", app.Screen);
+            Assert.Contains("place: Bach Mai Hospital", app.Screen);
         }
 
         [Fact]

@@ -61,6 +61,11 @@ namespace LanreRia.Shared.Pages
 		/// Place shown in the detail panel and used as the directions destination.
 		/// </summary>
 		private Result currentPlace;
+		/// <summary>
+		/// Set when places of a type are handed in, so that the next appearance, the return from
+		/// the search page, keeps them instead of loading the history.
+		/// </summary>
+		bool keepPlaces;
 
 		/// <summary>
 		/// First location fix, kept once set; both being 0 means no fix has arrived yet, and
@@ -632,6 +637,7 @@ namespace LanreRia.Shared.Pages
 		{
 			mapv.SearchType = SearchType;
 			mapv.Places = result;
+			keepPlaces = true;
 		}
 
 		public async void SearchMyPlace(List<Result> result)
@@ -993,12 +999,14 @@ namespace LanreRia.Shared.Pages
 
 		/// <summary>
 		/// History reloads each time the page appears, replacing whatever places the map was
-		/// showing.
+		/// showing, except on the return from a search by type.
 		/// </summary>
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			LoadHistory();
+			if (!keepPlaces)
+				LoadHistory();
+			keepPlaces = false;
 		}
 
 		/// <summary>
