@@ -105,6 +105,9 @@ namespace LanreRia.Tests
             app.Tap("CHANGE PASS");
             app.Answer("Your password is changed");
             Assert.Equal("secret1", app.Backend.Users[0].Password);
+            app.Quit();
+            app.Start();
+            Assert.Contains("toolbar: Friends ▼", app.Screen);
         }
     }
 }
