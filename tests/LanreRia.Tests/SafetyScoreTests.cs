@@ -11,6 +11,9 @@ namespace LanreRia.Tests
             using var app = new AppDriver();
             app.LogInToMap();
             app.TapMap("21.0035,105.8420");
+            app.Tap("ss_harassment");
+            Assert.Contains("No Data", app.Screen);
+            app.TapMap("21.0035,105.8420");
             Assert.Contains("Long Chau Pharmacy", app.Screen);
             app.Tap("smile.png");
             app.Type("editor:", "Kind staff");
@@ -19,6 +22,7 @@ namespace LanreRia.Tests
             app.Choose("Take a photo");
             app.Tap("SUBMIT");
             app.Choose("Public");
+            Assert.Contains("DETAIL", app.Screen);
             app.Answer("Thank you for rating!");
             var rating = app.Backend.Ratings.First(r => r.Comment == "Kind staff");
             Assert.Equal(1, rating.UserId);

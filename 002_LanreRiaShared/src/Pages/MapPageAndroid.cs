@@ -744,7 +744,8 @@ namespace LanreRia.Shared.Pages
 
 				// All three controls get the same place id, so their loads target one place.
 				comment.GooglePlaceId = safetyScoreSummary.GooglePlaceId = safetyScore.GooglePlaceId = item.place_id;
-				safetyScoreSummary.LoadContent(1);
+				scoreSummary = 1;
+				safetyScoreSummary.LoadContent(scoreSummary);
 
 				var mySafetyScore = await new SafetyScoreService().GetByUserAndLocation(Constants.UserId, item.place_id);
 				safetyScore.LoadData(mySafetyScore);
