@@ -26,7 +26,8 @@ namespace LanreRia.Tests
         public TextHost Host { get; private set; }
         public string Screen { get; private set; }
 
-        public AppDriver()
+        /// <summary>Starts the app with language stored as the user's earlier choice (none when null).</summary>
+        public AppDriver(string language = "en-US")
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -38,8 +39,13 @@ namespace LanreRia.Tests
             Android.Preferences.PreferenceManager.FilePath = Path.Combine(folder, "prefs.json");
             Environment.SetEnvironmentVariable("LANRERIA_PROPERTIES", Path.Combine(folder, "properties.json"));
             Environment.SetEnvironmentVariable("LANRERIA_PHOTO", null);
+            StoreLanguage(language);
             Start();
         }
+
+        /// <summary>Stores the language the app finds at its next start, as a user's choice leaves it.</summary>
+        public void StoreLanguage(string language) =>
+            File.WriteAllText(Path.Combine(folder, "properties.json"), language == null ? "{}" : $"{{\"language\":\"{language}\"}}");
 
         /// <summary>Starts the app, as the host does.</summary>
         public void Start()

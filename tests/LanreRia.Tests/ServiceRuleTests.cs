@@ -51,16 +51,18 @@ namespace LanreRia.Tests
         }
 
         [Fact]
-        public void EveryResourceIsFoundInEachLanguage()
+        public void EveryResourceHasAnEnglishAndAVietnameseText()
         {
             var strings = typeof(AppResource).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(p => p.PropertyType == typeof(string)).ToList();
+            var vietnamese = AppResource.ResourceManager.GetResourceSet(new CultureInfo("vi"), true, false);
+            Assert.All(strings, p => Assert.False(string.IsNullOrEmpty(vietnamese.GetString(p.Name)), p.Name));
             try
             {
-                foreach (var language in new[] { "en-US", "vi-VN" })
+                foreach (var (language, text) in new[] { ("en-US", "Wanna tell us something?"), ("vi-VN", "Bạn muốn nói gì với chúng tôi?") })
                 {
                     AppResource.Culture = new CultureInfo(language);
                     Assert.All(strings, p => Assert.False(string.IsNullOrEmpty((string)p.GetValue(null)), p.Name));
-                    Assert.Equal("Wanna tell us something?", AppResource.Request_Title);
+                    Assert.Equal(text, AppResource.Request_Title);
                 }
             }
             finally

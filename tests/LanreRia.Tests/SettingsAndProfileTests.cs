@@ -6,18 +6,24 @@ namespace LanreRia.Tests
     public class SettingsAndProfileTests
     {
         [Fact]
-        public void ChosenLanguageIsSetAndKeptForTheNextStart()
+        public void VietnameseFirstThenTheChosenLanguageIsShownAndKeptForTheNextStart()
         {
-            using var app = new AppDriver();
+            using var app = new AppDriver(language: null);
+            Assert.Contains("button: ĐĂNG NHẬP", app.Screen);
+            app.Quit();
+            app.StoreLanguage("en-US");
+            app.Start();
             app.LogInToMap();
             app.Tap("menu");
             app.Tap("row: Setting");
             app.Tap("link: Language");
             app.Choose("Vietnamese");
             Assert.Equal("vi-VN", AppResource.Culture.Name);
-            app.Tap("link: Language");
-            app.Choose("English");
+            Assert.Contains("==== Cài đặt", app.Screen);
+            app.Tap("link: Ngôn ngữ");
+            app.Choose("Tiếng Anh");
             Assert.Equal("en-US", AppResource.Culture.Name);
+            Assert.Contains("link: Language", app.Screen);
             AppResource.Culture = null;
             app.Quit();
             app.Start();
