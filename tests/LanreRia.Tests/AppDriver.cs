@@ -23,6 +23,7 @@ namespace LanreRia.Tests
         public readonly Backend Backend = new Backend();
         readonly WebApplication server;
         readonly string folder = Directory.CreateTempSubdirectory("lanreria").FullName;
+        string PropertiesFile => Path.Combine(folder, "properties.json");
         public TextHost Host { get; private set; }
         public string Screen { get; private set; }
 
@@ -37,7 +38,7 @@ namespace LanreRia.Tests
             server.StartAsync().Wait();
             Services.Helpers.Constants.BaseUrl = url + "/";
             Android.Preferences.PreferenceManager.FilePath = Path.Combine(folder, "prefs.json");
-            Environment.SetEnvironmentVariable("LANRERIA_PROPERTIES", Path.Combine(folder, "properties.json"));
+            Environment.SetEnvironmentVariable("LANRERIA_PROPERTIES", PropertiesFile);
             Environment.SetEnvironmentVariable("LANRERIA_PHOTO", null);
             StoreLanguage(language);
             Start();
@@ -45,7 +46,7 @@ namespace LanreRia.Tests
 
         /// <summary>Stores the language the app finds at its next start, as a user's choice leaves it.</summary>
         public void StoreLanguage(string language) =>
-            File.WriteAllText(Path.Combine(folder, "properties.json"), language == null ? "{}" : $"{{\"language\":\"{language}\"}}");
+            File.WriteAllText(PropertiesFile, language == null ? "{}" : $"{{\"language\":\"{language}\"}}");
 
         /// <summary>Starts the app, as the host does.</summary>
         public void Start()
