@@ -31,6 +31,7 @@ namespace LanreRia.Tests
         {
             using var app = new AppDriver();
             app.LogInToMap();
+            Assert.DoesNotContain("alice123", System.IO.File.ReadAllText(Android.Preferences.PreferenceManager.FilePath));
             app.Quit();
             app.Start();
             Assert.Contains("toolbar: Friends ▼", app.Screen);

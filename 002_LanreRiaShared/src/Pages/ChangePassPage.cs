@@ -79,10 +79,6 @@ namespace LanreRia.Shared.Pages
 					// The alert shows whatever message the service returns, and the fields stay
 					// filled in either case.
 					if (result.isSuccess) {
-						// The stored login that LoginPage uses at the next start gets the new password.
-						var editor = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context).Edit();
-						editor.PutString("password_aaa", newPass.Text);
-						editor.Apply();
 						await DisplayAlert(AppResource.Successful, result.message, AppResource.OK);
 					} else {
 						await DisplayAlert(AppResource.Error, result.message, AppResource.OK);

@@ -165,21 +165,21 @@ namespace LanreRia.Shared.Pages
             var prefs = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context);
             var token = prefs.GetString("token_aaa", "");
             var username = prefs.GetString("username_aaa", "");
-            var pass = prefs.GetString("password_aaa", "");
-            if (!string.IsNullOrEmpty(token) && !string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(pass))
+            if (!string.IsNullOrEmpty(token) && !string.IsNullOrEmpty(username))
             {
-                Login(username,pass);
+                Login(username, null, token);
             }
             
 
         }
-        public async void Login(string username, string password)
+        /// <summary>Logs in with the password, or, given the stored token, goes on with that session.</summary>
+        public async void Login(string username, string password, string storedToken = null)
         {
             try
             {
                 AccountService _service = new AccountService();
                 this.IsBusy = true;
-                var results = await _service.Login(username, password);
+                var results = storedToken != null ? new objResult { isSuccess = true, token = storedToken } : await _service.Login(username, password);
                 objResult objR = results;
 
                 if (objR.isSuccess)
@@ -189,7 +189,8 @@ namespace LanreRia.Shared.Pages
                     var editor = Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context).Edit();
                     editor.PutString("token_aaa", objR.token);
                     editor.PutString("username_aaa", username);
-                    editor.PutString("password_aaa", password);
+                    // The password is not kept; a stored one from before is cleared.
+                    editor.PutString("password_aaa", "");
                     editor.Apply();
                     if (await _root.GetUserInfo())
                     {
@@ -237,6 +238,8 @@ namespace LanreRia.Shared.Pages
                 Dictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("LoginPage", "Login");
                 Insights.Report(ex, parameters, Insights.Severity.Warning);
+                this.IsBusy = false;
+                await DisplayAlert(AppResource.Error, ex.Message, AppResource.OK);
             }
         }
         void TapCreate_Tapped(object sender, EventArgs e)
