@@ -10,9 +10,13 @@ namespace LanreRia.Tests
             using var app = new AppDriver();
             app.LogInToMap();
             app.Tap("btn_alert");
-            app.Tap("image: File: alert");
+            // A second tap while the first alert is being sent.
+            var alert = app.Find("image: File: alert");
+            app.Host.Do(() => { app.Host.Command($"tap {alert}"); app.Host.Command($"tap {alert}"); });
+            app.Render();
             app.Answer("Help Alert Sent: Location sharing is on 21.003, 105.84");
-            Assert.Contains(app.Backend.Notifications, n => n.ToUser == 2 && n.Message == "Alice Nguyen needs help at 21.003, 105.84");
+            Assert.Contains("tab: Alerts (shown)", app.Screen);
+            Assert.Single(app.Backend.Notifications, n => n.ToUser == 2 && n.Message == "Alice Nguyen needs help at 21.003, 105.84");
             app.Tap("btn_alert");
             app.Tap("CALL FAMILY");
             app.Answer("EMERGENCY CALL");

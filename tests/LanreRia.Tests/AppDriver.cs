@@ -25,6 +25,7 @@ namespace LanreRia.Tests
         readonly string folder = Directory.CreateTempSubdirectory("lanreria").FullName;
         string PropertiesFile => Path.Combine(folder, "properties.json");
         public TextHost Host { get; private set; }
+        public Shared.Pages.RootPage Root => (Shared.Pages.RootPage)((Xamarin.Forms.NavigationPage)Host.App.MainPage).RootPage;
         public string Screen { get; private set; }
 
         /// <summary>Starts the app with language stored as the user's earlier choice (none when null).</summary>
@@ -94,14 +95,16 @@ namespace LanreRia.Tests
         public string Type(string placeholder, string value) => Do($"type {Find(placeholder)} {value}");
         public string TapMap(string latLng) => Do($"tap {Find("map at")} {latLng}");
 
-        /// <summary>What the host prints to the console (opened links, calls) while the steps run.</summary>
+        /// <summary>What the host prints to the console (opened links, calls, errors that would stop the app) while the steps run.</summary>
         public string Printed(Action steps)
         {
             var console = Console.Out;
+            var error = Console.Error;
             var printed = new StringWriter();
             Console.SetOut(printed);
+            Console.SetError(printed);
             try { steps(); }
-            finally { Console.SetOut(console); }
+            finally { Console.SetOut(console); Console.SetError(error); }
             return printed.ToString();
         }
 

@@ -11,6 +11,9 @@ namespace LanreRia.Tests
             using var app = new AppDriver();
             app.LogInToMap();
             app.TapMap("21.0035,105.8420");
+            app.Tap("link: Tells us why");
+            app.Choose("Harassment");
+            Assert.Contains("Whistling", app.Screen);
             app.Tap("ss_harassment");
             Assert.Contains("No Data", app.Screen);
             app.TapMap("21.0035,105.8420");

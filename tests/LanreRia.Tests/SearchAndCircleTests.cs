@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace LanreRia.Tests
@@ -29,15 +30,21 @@ namespace LanreRia.Tests
             app.Tap("toolbar: Friends");
             app.Tap("row: Co-Worker");
             app.Tap("img_carousel_add_member");
-            app.Type("'Type email here'", "alice");
+            // A second letter typed while the first lookup is pending.
+            var search = app.Find("'Type email here'");
+            app.Host.Do(() => { app.Host.Command($"type {search} al"); app.Host.Command($"type {search} alice"); });
+            Assert.Single(Regex.Matches(app.Render(), "row: Alice Nguyen"));
             app.Tap("row: Alice Nguyen");
             app.Answer("");
             app.Answer("");
             app.Tap("menu");
             app.Tap("row: Logout");
             app.LogInToMap();
+            Assert.Contains("toolbar: Friends ▼", app.Screen);
             app.Tap("topbar_icon_notification_new");
-            Assert.Contains("Bob Tran invites you to the circle Co-Worker", app.Screen);
+            // A notification to view arrives while the page is open, as the push receiver hands it on.
+            Assert.DoesNotContain("[host]", app.Printed(() => app.Host.Do(() => app.Root.Noti = new Models.ud_BELRINONotification { ViewAction = true, Type = 1 })));
+            Assert.Contains("Bob Tran invites you to the circle Co-Worker", app.Render());
             app.Tap("ACCEPT");
             Assert.DoesNotContain("invites you", app.Screen);
             app.Do("back");
@@ -65,6 +72,8 @@ namespace LanreRia.Tests
             app.Type("'': Friends", "Family");
             app.Tap("button: Save");
             Assert.Equal("Family", app.Backend.Circles[0].Name);
+            app.Tap("row: bob@example.com");
+            app.Do("cancel");
             app.Tap("row: bob@example.com");
             app.Choose("Block person");
             Assert.Contains(2, app.Backend.Users[0].Blocked);

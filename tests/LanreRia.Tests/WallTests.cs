@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LanreRia.Tests
@@ -45,7 +46,16 @@ namespace LanreRia.Tests
             using var app = new AppDriver();
             app.LogInToMap();
             app.Tap("tab: Notifications Wall");
-            app.Do($"scroll {app.Find("scroll")}");
+            // Two scroll events at the end, half a pixel apart, before the next page arrives.
+            var scroll = ((Shared.Pages.MasterPage)app.Root.Detail).List.Descendants().OfType<ScrollView>().First();
+            app.Host.Do(() =>
+            {
+                var end = scroll.ContentSize.Height - scroll.Height;
+                ((IScrollViewController)scroll).SetScrolledPosition(0, end);
+                ((IScrollViewController)scroll).SetScrolledPosition(0, end + 0.5);
+            });
+            app.Render();
+            Assert.Equal(12, Posts(app));
             app.Do($"scroll {app.Find("scroll")}");
             Assert.Equal(12, Posts(app));
             app.Backend.Ratings.Add(new Server.Rating { UserId = 2, PlaceId = "p-bank", Comment = "Visit 13: new" });

@@ -169,11 +169,12 @@ namespace LanreRia.Shared.CustomViews
         {            
             ShowListGroupEva(itemSelected);
         }
-        void BtnSelectEvaGroup_Clicked()
+        async void BtnSelectEvaGroup_Clicked()
         {
-            // Passing an empty string makes the header show only the title and hides every panel
-            // whose name is not empty.
-            ShowListGroupEva("");
+            // Offers the group names; closing the sheet keeps the shown panel.
+            var itemSelected = await _page.DisplayActionSheet(title, AppResource.CSafetyScore_btnCancel, null, EvaGroup);
+            if (EvaGroup.Contains(itemSelected))
+                ShowListGroupEva(itemSelected);
         }
 
         /// <summary>
@@ -304,13 +305,12 @@ namespace LanreRia.Shared.CustomViews
             {
                 using (MemoryStream memory = new MemoryStream())
                 {
-                    // The ".png" check ignores case, and any other type falls back to JPEG.
-                    // Quality 0 gives the strongest JPEG compression, while Android ignores
-                    // quality for lossless PNG.
+                    // The ".png" check ignores case, and any other type falls back to JPEG at
+                    // full quality, while Android ignores quality for lossless PNG.
                     if(type.ToLower() == ".png")
                         bitmap.Compress(Bitmap.CompressFormat.Png, 0, memory);
                     else
-                        bitmap.Compress(Bitmap.CompressFormat.Jpeg, 0, memory);
+                        bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, memory);
                     return memory.ToArray();
                 }
             }

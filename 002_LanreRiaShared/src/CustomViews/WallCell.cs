@@ -142,8 +142,10 @@ namespace LanreRia.Shared.CustomViews
 
         void LoadScore()
         {
-            // With no results there is no summary, so the whole score stack, header included,
-            // stays hidden.
+            // Rows of an earlier binding context go first. With no results there is no summary, so
+            // the whole score stack, header included, stays hidden.
+            stackScore.Children.Clear();
+            stackScore.IsVisible = true;
             if (CountScore == null || CountScore.Count == 0)
             {
                 stackScore.IsVisible = false;
@@ -226,7 +228,10 @@ namespace LanreRia.Shared.CustomViews
 
         void LoadComment()
         {
+            // The review section of an earlier binding context, below the score stack, goes first.
             // An empty or null comment adds nothing, so no review header or divider appears.
+            while (content.Children.Count > content.Children.IndexOf(stackScore) + 1)
+                content.Children.RemoveAt(content.Children.Count - 1);
             if (!string.IsNullOrEmpty(Comment))
             {
                 var lbl = new Label() { Text = Comment, TextColor = Color.FromHex("a1a1a1") };

@@ -124,9 +124,13 @@ namespace LanreRia.Shared.Pages
 				}
 				IsBusy = true;
 				var listPeople = await new CircleUserService().AutoSuggestPeoples(keyword);
-				foreach (var item in listPeople)
+				// A lookup for a keyword that has since been changed adds nothing.
+				if (keyword == searchBar.Text)
 				{
-					ViewModel.Add(item);
+					foreach (var item in listPeople)
+					{
+						ViewModel.Add(item);
+					}
 				}
 			} catch (Exception ex) {
 				// A failed lookup is reported as a warning, and any items added before the failure

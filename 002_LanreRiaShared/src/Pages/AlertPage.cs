@@ -194,7 +194,9 @@ namespace LanreRia.Shared.Pages
         #region Privates
         private void AlertPage_Disappearing(object sender, EventArgs e)
         {
-
+            // A fix still awaited when the page is left is asked for again when it reappears.
+            if (loc != null)
+                loc.locationObtained -= Loc_locationObtained;
         }
 
         private void BtnSendNow_Clicked(object sender, EventArgs e)
@@ -340,6 +342,9 @@ namespace LanreRia.Shared.Pages
         /// </summary>
         async void SendAlert()
         {
+            // A tap while an alert is still being sent sends no second one.
+            if (IsBusy)
+                return;
             try
             {
                 var serviceCircle = new CircleService();
@@ -375,6 +380,8 @@ namespace LanreRia.Shared.Pages
                     {"AlertPage", "SendAlert"}
                 };
                 Xamarin.Insights.Report(ex, report, Xamarin.Insights.Severity.Warning);
+                IsBusy = false;
+                await DisplayAlert(AppResource.Error, ex.Message, AppResource.OK);
             }
         }
     }

@@ -227,10 +227,10 @@ namespace LanreRia.Shared.Pages
                         else
                             await DisplayAlert(AppResource.Error, AppResource.CircleOptionPage_errorRemove, AppResource.OK);
                     }
-                    // Clearing the selection lets the same row be tapped again.
-                    listPeoples.SelectedItem = null;
                     IsBusy = false;
                 }
+                // Clearing the selection, whatever was chosen, lets the same row be tapped again.
+                listPeoples.SelectedItem = null;
             };
             mainLayout.Children.Add(listPeoples);
 
@@ -315,9 +315,10 @@ namespace LanreRia.Shared.Pages
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are only reported to Insights; no alert is shown, and the code
-                    // below still leaves edit mode.
+                    // Exceptions are reported to Insights and shown like a refused rename; the
+                    // code below still leaves edit mode.
                     Insights.Report(ex);
+                    await DisplayAlert(AppResource.Error, AppResource.CircleOptionPage_errorRename, AppResource.OK);
                 }
 
                 // The page returns to the label whatever the outcome, so a failed save drops the

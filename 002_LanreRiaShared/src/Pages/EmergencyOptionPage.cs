@@ -98,16 +98,16 @@ namespace LanreRia.Shared.Pages
                 await DisplayAlert(AppResource.Error, AppResource.EmergencyOptionPage_emptyPhone, AppResource.OK);
                 return;
             }
-            // Only the trimmed text is tested, so " 0123 " passes while "012-3" or "+1" fails. The
-            // service call below still receives the phone text as typed.
-            if (!Regex.IsMatch(txtPhone.Text.Trim(),@"^[0-9]*$")) {
+            // Only the trimmed text is tested, so " 0123 " passes while "012-3", "+1" or only spaces
+            // fail. The service call below receives the trimmed phone text.
+            if (!Regex.IsMatch(txtPhone.Text.Trim(),@"^[0-9]+$")) {
                 await DisplayAlert(AppResource.Error, AppResource.EmergencyOptionPage_errorNumber, AppResource.OK);
                 return;
             }
             AccountService accountService = new AccountService();
             // The token key must already be in Properties, since reading a missing key through the
             // dictionary indexer throws.
-            bool result = await accountService.UpdateEmergencyOption(txtFullName.Text, txtPhone.Text, Application.Current.Properties[Constants.BELRINO_Token].ToString());
+            bool result = await accountService.UpdateEmergencyOption(txtFullName.Text, txtPhone.Text.Trim(), Application.Current.Properties[Constants.BELRINO_Token].ToString());
             // On success the page is popped off the navigation stack. On failure the alert below
             // shows and the entries keep what was typed, so the user can retry.
             if (result)

@@ -26,7 +26,7 @@ namespace LanreRia.Shared.Pages
             {
                 Text = AppResource.ForgotPassPage_header,
                 FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
-                TextColor = Color.White,
+                TextColor = Color.Black,
                 VerticalOptions = LayoutOptions.Center,
                 XAlign = TextAlignment.Center,
                 YAlign = TextAlignment.Center,

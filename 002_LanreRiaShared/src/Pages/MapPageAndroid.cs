@@ -691,9 +691,12 @@ namespace LanreRia.Shared.Pages
 					}
 				}
 				// When the search returns null, currentPlace keeps its previous value and that
-				// place is shown again.
-				LoadDataPlace(currentPlace);
-				stackPlaceInfo.IsVisible = true;
+				// place is shown again; with no place yet, no panel opens.
+				if (currentPlace != null)
+				{
+					LoadDataPlace(currentPlace);
+					stackPlaceInfo.IsVisible = true;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -820,7 +823,7 @@ namespace LanreRia.Shared.Pages
 			{
 				Type = PinType.Place,
 				Position = new Position(position.Latitude, position.Longitude),
-				Label = Address.ToString(),
+				Label = Address ?? "",
 			};
 			mapv.Pins.Add(selectedPin);
 		}
@@ -966,8 +969,9 @@ namespace LanreRia.Shared.Pages
 		}
 
 		/// <summary>
-		/// Re-applies resource texts. The scoring control is rebuilt in its old slot in tableView,
-		/// which drops any unsent input, and the button and comment titles are reset.
+		/// Re-applies resource texts. The scoring control is rebuilt in its old slot in tableView
+		/// for the same place, which drops any unsent input, and the button and comment titles are
+		/// reset.
 		/// </summary>
 		public void refreshControl()
 		{
@@ -976,7 +980,7 @@ namespace LanreRia.Shared.Pages
 			// The index is read before removal, so the new control lands in the same slot.
 			int index = tableView.Children.IndexOf(safetyScore);
 			tableView.Children.Remove(safetyScore);
-			safetyScore = new CSafetyScore(this);
+			safetyScore = new CSafetyScore(this) { GooglePlaceId = safetyScore.GooglePlaceId };
 			tableView.Children.Insert(index, safetyScore);
 
 			comment.lblTitle.Text = AppResource.Comment_allReviews;

@@ -162,7 +162,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this));
+                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                mapPage.Map.LoadData(currentCircleId);
             }
         }
 
@@ -176,9 +177,10 @@ namespace LanreRia.Shared.Pages
         }
         async void ShowNotiPage()
         {
-            // The page is pushed first and the list is fetched afterwards, so it shows the
-            // previous list until the new ViewModel is assigned.
-            await Navigation.PushAsync(notiPage);
+            // The page is pushed first, unless it is already open, and the list is fetched
+            // afterwards, so it shows the previous list until the new ViewModel is assigned.
+            if (!Navigation.NavigationStack.Contains(notiPage))
+                await Navigation.PushAsync(notiPage);
 
             LoadNotifications();
         }
@@ -267,7 +269,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this));
+                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                mapPage.Map.LoadData(currentCircleId);
             }
 
             LoadNotifications();
@@ -281,7 +284,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(),this));
+                Detail = masterpage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                masterpage.List.CircleId = circleId.ToString();
             }
         }
         
@@ -408,7 +412,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this));
+                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                mapPage.LoadPlaceByLatLng(result);
             }
         }       
 
@@ -425,7 +430,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this));
+                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                mapPage.Map.SearchPlaceByType(results, SearchType);
             }
         }
 
@@ -440,7 +446,8 @@ namespace LanreRia.Shared.Pages
             }
             else
             {
-                Detail = new NavigationPage(new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this));
+                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+                mapPage.Map.SearchMyPlace(new List<Result>());
             }
         }   
         

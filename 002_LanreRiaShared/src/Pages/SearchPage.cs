@@ -204,8 +204,9 @@ namespace LanreRia.Shared.Pages
                 }
 
             }
-            catch { 
+            catch (Exception ex) { 
                 IsBusy = false;
+                await DisplayAlert(AppResource.Error, ex.Message, AppResource.OK);
             }
         }
 

@@ -61,6 +61,8 @@ namespace LanreRia.Shared.Pages
         /// </summary>
         List<CustomViews.WallItem> Items = new List<CustomViews.WallItem>();
         List<Models.WallModels> Models = new List<Models.WallModels>();
+        /// <summary>Counts the loads that emptied the wall.</summary>
+        int resets;
        
         StackLayout stackContent = new StackLayout();
         ScrollView scrollView;
@@ -145,8 +147,9 @@ namespace LanreRia.Shared.Pages
         #region Push
         void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {
-            // Paging pauses while IsBusy is set, as it is during a report or hide request.
-            if (IsBusy)
+            // Paging pauses while IsBusy is set, as it is during a report or hide request, and while
+            // the bottom indicator shows that the next page is still loading.
+            if (IsBusy || aiDown.IsVisible)
             {
                 return;
             }
@@ -159,10 +162,10 @@ namespace LanreRia.Shared.Pages
 
             // Loads more only when the bottom edge of the viewport meets the end of the content.
             // For example, a height of 600, a content height of 2400 and ScrollY 1800 give 1800 +
-            // 600 = 2400. The int casts drop fractional pixels so the comparison can match. The
-            // ScrollY check keeps content that fits on one screen, where ScrollY stays 0, from
-            // triggering.
-            if (ScrollY != 0 && (int)ScrollY + (int)scrollView.Height == (int)ContentSize)
+            // 600 = 2400. Up to one pixel short still counts, so fractional pixels can't keep
+            // it from matching. The ScrollY check keeps content that fits on one screen, where
+            // ScrollY stays 0, from triggering.
+            if (ScrollY != 0 && ScrollY + scrollView.Height >= ContentSize - 1)
             {
                 LoadData(CircleId, true, false);
             }
@@ -231,6 +234,7 @@ namespace LanreRia.Shared.Pages
         {
             if (isReset)
             {
+                resets++;
                 stackContent.Children.Clear();
                 Items.Clear();
                 this.Models.Clear();
@@ -242,6 +246,7 @@ namespace LanreRia.Shared.Pages
             }
 
             aiDown.IsVisible = isDown;
+            var resetsAtStart = resets;
 
             var models = new List<Models.WallModels>();
             var wallService = new Services.WallService();
@@ -266,6 +271,10 @@ namespace LanreRia.Shared.Pages
                 models = await wallService.GetWall(CircleId, isDown, CurrentId, Constants.PageLimit);
             }
 
+            // A reply that arrives after a newer load has emptied the wall, as setting CircleId
+            // does, is not shown.
+            if (resetsAtStart != resets)
+                return;
             Binding(models, isDown);
             // Hide when finish
             aiDown.IsVisible = false;
@@ -313,15 +322,15 @@ namespace LanreRia.Shared.Pages
 
 
         /// <summary>
-        /// Only the visible views are cleared; Models keeps its entries, so the following load is
-        /// anchored on the last held post rather than fetching the first page.
+        /// The shown posts and their models are cleared, so the following load fetches the first
+        /// page again.
         /// </summary>
         public void refreshControl()
         {
 
             stackContent.Children.Clear();
 
-            LoadData(CircleId, true, false);
+            LoadData(CircleId, true, true);
         }
         #endregion
 
