@@ -9,6 +9,18 @@ namespace LanreRia.Tests
     {
         static int Posts(AppDriver app) => Regex.Matches(app.Screen, @"Visit \d+:").Count;
 
+        /// <summary>Scroll events as the platform sends them, at these distances from the end of the wall.</summary>
+        static void ScrollToEnd(AppDriver app, params double[] fromEnd)
+        {
+            var scroll = ((Shared.Pages.MasterPage)app.Root.Detail).List.Descendants().OfType<ScrollView>().First();
+            app.Host.Do(() =>
+            {
+                foreach (var distance in fromEnd)
+                    ((IScrollViewController)scroll).SetScrolledPosition(0, scroll.ContentSize.Height - scroll.Height - distance);
+            });
+            app.Render();
+        }
+
         [Fact]
         public void WallPagesReportsHidesAndOpensAPostsPlaceAndPhoto()
         {
@@ -17,7 +29,8 @@ namespace LanreRia.Tests
             app.LogInToMap();
             app.Tap("tab: Notifications Wall");
             Assert.Equal(Shared.Helpers.Constants.PageLimit, Posts(app));
-            app.Do($"scroll {app.Find("scroll")}");
+            // Fractional pixels leave the end a little short.
+            ScrollToEnd(app, 0.4);
             Assert.Equal(12, Posts(app));
 
             app.Tap("tap area");
@@ -47,14 +60,7 @@ namespace LanreRia.Tests
             app.LogInToMap();
             app.Tap("tab: Notifications Wall");
             // Two scroll events at the end, half a pixel apart, before the next page arrives.
-            var scroll = ((Shared.Pages.MasterPage)app.Root.Detail).List.Descendants().OfType<ScrollView>().First();
-            app.Host.Do(() =>
-            {
-                var end = scroll.ContentSize.Height - scroll.Height;
-                ((IScrollViewController)scroll).SetScrolledPosition(0, end);
-                ((IScrollViewController)scroll).SetScrolledPosition(0, end + 0.5);
-            });
-            app.Render();
+            ScrollToEnd(app, 0, -0.5);
             Assert.Equal(12, Posts(app));
             app.Do($"scroll {app.Find("scroll")}");
             Assert.Equal(12, Posts(app));
