@@ -266,12 +266,13 @@ namespace LanreRia.Shared.Pages
 			catch (System.Threading.Tasks.TaskCanceledException)
 			{
 				// A cancelled load is retried by calling this handler again with the same
-				// arguments. Any other failure is dropped, and the avatar keeps its previous
+				// arguments. Any other failure is shown, and the avatar keeps its previous
 				// image.
 				imageSelected(sender,e);
 			}
-			catch (Exception )
+			catch (Exception ex)
 			{
+				await DisplayAlert(AppResource.Error, ex.Message, AppResource.OK);
 			}
 		}
 
