@@ -327,9 +327,6 @@ namespace LanreRia.Shared.Pages
         /// </summary>
         public void refreshControl()
         {
-
-            stackContent.Children.Clear();
-
             LoadData(CircleId, true, true);
         }
         #endregion
