@@ -12,8 +12,7 @@ namespace LanreRia.Tests
             app.Tap("btn_alert");
             // A second tap while the first alert is being sent.
             var alert = app.Find("image: File: alert");
-            app.Host.Do(() => { app.Host.Command($"tap {alert}"); app.Host.Command($"tap {alert}"); });
-            app.Render();
+            app.Do($"tap {alert}", $"tap {alert}");
             app.Answer("Help Alert Sent: Location sharing is on 21.003, 105.84");
             Assert.Contains("tab: Alerts (shown)", app.Screen);
             Assert.Single(app.Backend.Notifications, n => n.ToUser == 2 && n.Message == "Alice Nguyen needs help at 21.003, 105.84");

@@ -84,10 +84,10 @@ namespace LanreRia.Tests
             return int.Parse(Regex.Match(lines[0], @"\[(\d+)\]").Groups[1].Value);
         }
 
-        /// <summary>Runs a host command and renders the screen it leads to.</summary>
-        public string Do(string command)
+        /// <summary>Runs host commands in one step, the later ones before the app settles, and renders the screen they lead to.</summary>
+        public string Do(params string[] commands)
         {
-            Host.Do(() => Host.Command(command));
+            Host.Do(() => { foreach (var command in commands) Host.Command(command); });
             return Render();
         }
 

@@ -32,8 +32,7 @@ namespace LanreRia.Tests
             app.Tap("img_carousel_add_member");
             // A second letter typed while the first lookup is pending.
             var search = app.Find("'Type email here'");
-            app.Host.Do(() => { app.Host.Command($"type {search} al"); app.Host.Command($"type {search} alice"); });
-            Assert.Single(Regex.Matches(app.Render(), "row: Alice Nguyen"));
+            Assert.Single(Regex.Matches(app.Do($"type {search} al", $"type {search} alice"), "row: Alice Nguyen"));
             app.Tap("row: Alice Nguyen");
             app.Answer("");
             app.Answer("");

@@ -36,7 +36,7 @@ namespace LanreRia.Tests
             app.Answer("Thank you for rating!");
             Assert.Contains(app.Backend.Ratings, r => r.UserId == 1 && r.PlaceId == "p-pharmacy");
             app.Tap("tab: Notifications Wall");
-            Assert.Equal(Shared.Helpers.Constants.PageLimit, System.Text.RegularExpressions.Regex.Matches(app.Screen, @"Visit \d+:").Count);
+            Assert.Equal(Shared.Helpers.Constants.PageLimit, WallTests.Posts(app));
             AppResource.Culture = null;
             app.Quit();
             app.Start();

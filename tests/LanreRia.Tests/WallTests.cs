@@ -7,7 +7,7 @@ namespace LanreRia.Tests
 {
     public class WallTests
     {
-        static int Posts(AppDriver app) => Regex.Matches(app.Screen, @"Visit \d+:").Count;
+        internal static int Posts(AppDriver app) => Regex.Matches(app.Screen, @"Visit \d+:").Count;
 
         /// <summary>Scroll events as the platform sends them, at these distances from the end of the wall.</summary>
         static void ScrollToEnd(AppDriver app, params double[] fromEnd)
