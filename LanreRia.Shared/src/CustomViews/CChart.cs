@@ -122,11 +122,11 @@ namespace LanreRia.Shared.CustomViews
                 {
                     // For GroupId 3 no distribution is drawn; the summed count is printed next to
                     // a single sad face image.
-                    StackLayout stac = new StackLayout() { Orientation = StackOrientation.Horizontal };
-                    stac.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                    stac.Children.Add(new Label { Text = sum.ToString(), VerticalOptions = LayoutOptions.CenterAndExpand, FontSize = 18, TextColor = Color.Black });
-                    stac.Children.Add(new CircleImage() { Source = "sad.png", Aspect = Aspect.AspectFill, BorderColor = Color.White, HeightRequest = 30, WidthRequest = 30, ClassId = "1", BorderThickness = 5, VerticalOptions = LayoutOptions.CenterAndExpand });
-                    this.Children.Add(stac);
+                    StackLayout stackTotal = new StackLayout() { Orientation = StackOrientation.Horizontal };
+                    stackTotal.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                    stackTotal.Children.Add(new Label { Text = sum.ToString(), VerticalOptions = LayoutOptions.CenterAndExpand, FontSize = 18, TextColor = Color.Black });
+                    stackTotal.Children.Add(new CircleImage() { Source = "sad.png", Aspect = Aspect.AspectFill, BorderColor = Color.White, HeightRequest = 30, WidthRequest = 30, ClassId = "1", BorderThickness = 5, VerticalOptions = LayoutOptions.CenterAndExpand });
+                    this.Children.Add(stackTotal);
                 }
             }
            

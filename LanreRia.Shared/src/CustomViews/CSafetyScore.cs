@@ -284,11 +284,11 @@ namespace LanreRia.Shared.CustomViews
         /// </summary>
         private void AddPhoto(ImageSource img, string FileName, byte[] FileByte)
         {
-            var icharacter = new CPhoto(this,60, 60, null);
-            icharacter.Photo.Source = img;
-            icharacter.FileByte = FileByte;
-            icharacter.FileName = FileName;
-            stackPhoto.Children.Add(icharacter);
+            var photo = new CPhoto(this,60, 60, null);
+            photo.Photo.Source = img;
+            photo.FileByte = FileByte;
+            photo.FileName = FileName;
+            stackPhoto.Children.Add(photo);
         }
         /// <summary>
         /// Decodes the image source into an Android Bitmap and re-encodes it, returning null if

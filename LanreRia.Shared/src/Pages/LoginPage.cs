@@ -146,7 +146,7 @@ namespace LanreRia.Shared.Pages
 
             lg.Children.Add(bd);
 
-            var xx = new AbsoluteLayout() { HeightRequest = 110 };
+            var logoLayout = new AbsoluteLayout() { HeightRequest = 110 };
             logos.Padding = new Thickness(10);
 
             ai = new ActivityIndicator { VerticalOptions = LayoutOptions.CenterAndExpand };
@@ -155,10 +155,10 @@ namespace LanreRia.Shared.Pages
             ai.BindingContext = this;
             ai.SetBinding(IsVisibleProperty, "IsBusy");
 
-            lg.Children.Add(xx);
+            lg.Children.Add(logoLayout);
 
-            xx.Children.Add(ai, new Rectangle(0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
-            xx.Children.Add(logos, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
+            logoLayout.Children.Add(ai, new Rectangle(0.5, 0, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
+            logoLayout.Children.Add(logos, new Rectangle(0.5, 1, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
 
             Content = new ScrollView() { Content = lg };
 

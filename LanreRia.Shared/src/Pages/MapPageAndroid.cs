@@ -172,9 +172,9 @@ namespace LanreRia.Shared.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 
-			var fac = new TapGestureRecognizer();
-			fac.Tapped += BtnFacility_Clicked;
-			btnFacility.GestureRecognizers.Add(fac);
+			var facilities = new TapGestureRecognizer();
+			facilities.Tapped += BtnFacility_Clicked;
+			btnFacility.GestureRecognizers.Add(facilities);
 
 			btnHarassment = new Xamarin.Forms.Image
 			{
@@ -184,9 +184,9 @@ namespace LanreRia.Shared.Pages
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
 
-			var harangss = new TapGestureRecognizer();
-			harangss.Tapped += BtnHarassment_Clicked;
-			btnHarassment.GestureRecognizers.Add(harangss);
+			var harassment = new TapGestureRecognizer();
+			harassment.Tapped += BtnHarassment_Clicked;
+			btnHarassment.GestureRecognizers.Add(harassment);
 
 			safetyScore = new CSafetyScore(this);
 
@@ -578,7 +578,7 @@ namespace LanreRia.Shared.Pages
 					lblPAddress
 				}
 			};
-			var boxtest = new BoxView { Color = Color.FromHex("ED1C24"), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 };
+			var separator = new BoxView { Color = Color.FromHex("ED1C24"), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 };
 			var safeScoreIcon = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { btnService, btnFacility, btnHarassment } };
 
 			tableView = new StackLayout
@@ -587,7 +587,7 @@ namespace LanreRia.Shared.Pages
 					placeNameStack,
 					vcPlaceType,
 					vcPlaceAddress,
-					boxtest,
+					separator,
 					safeScoreIcon,
 					safetyScoreSummary,
 					safetyScore,

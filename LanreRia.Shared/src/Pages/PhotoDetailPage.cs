@@ -38,13 +38,13 @@ namespace LanreRia.Shared.Pages
 			Layout.Children.Add(ai);
 			Layout.Children.Add(img);
 			
-			var aci = new TapGestureRecognizer();
-			aci.TappedCallback = async (v, o) => {				
+			var tapGesture = new TapGestureRecognizer();
+			tapGesture.TappedCallback = async (v, o) => {				
 				PhotoDetailPage page = new PhotoDetailPage(FilePath);
 				
 
 			};
-			aci.NumberOfTapsRequired = 1;
+			tapGesture.NumberOfTapsRequired = 1;
 			this.Content = Layout;
 		}
 

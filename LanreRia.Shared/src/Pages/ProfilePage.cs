@@ -74,8 +74,8 @@ namespace LanreRia.Shared.Pages
 
 			// The avatar and the caption label share this one recognizer, so tapping either of
 			// them opens the picture picker.
-			TapGestureRecognizer tapestureTakePicture = new TapGestureRecognizer ();
-			tapestureTakePicture.Tapped += TapChange_Tapped;
+			TapGestureRecognizer tapGestureTakePicture = new TapGestureRecognizer ();
+			tapGestureTakePicture.Tapped += TapChange_Tapped;
 
 			//Load user Image Avatar
 			avatar =  new CircleImage {
@@ -87,7 +87,7 @@ namespace LanreRia.Shared.Pages
 				Aspect = Aspect.AspectFill,
 			};
 
-			avatar.GestureRecognizers.Add (tapestureTakePicture);
+			avatar.GestureRecognizers.Add (tapGestureTakePicture);
 			absStackAvatar.Children.Add (avatar);
 
 			change = new Label ()
@@ -98,7 +98,7 @@ namespace LanreRia.Shared.Pages
 				TranslationX = 50,
 				TranslationY = 25 
 			};
-			change.GestureRecognizers.Add (tapestureTakePicture);
+			change.GestureRecognizers.Add (tapGestureTakePicture);
 
 			absStackAvatar.Children.Add (change);
 

@@ -156,7 +156,7 @@ namespace LanreRia.Shared.Pages
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
 
-            StackLayout htp = new StackLayout()
+            StackLayout stackType = new StackLayout()
             {
                 Padding = new Thickness(5.0, 10.0, 5.0, 10.0),
                 Orientation = StackOrientation.Horizontal,
@@ -177,7 +177,7 @@ namespace LanreRia.Shared.Pages
             stackOutSide.Children.Add(list);
             stackOutSide.Children.Add(ai);
             stackOutSide.Children.Add(scrollView);
-            stackOutSide.Children.Add(htp);
+            stackOutSide.Children.Add(stackType);
             Content = stackOutSide;
 
         }
