@@ -157,7 +157,7 @@ namespace LanreRia.Shared.CustomViews
             stackScore.Children.Add(new Label() { Text = "Safety Score Summary: ", FontAttributes = FontAttributes.Bold });
             // Rows appear in the order the repository yields the groups; the count check below
             // skips groups that have no matching results.
-            foreach (var item in (List<ud_BELRINOCmonEvaGroup>)dataEvaluation)
+            foreach (var item in dataEvaluation)
             {
                 List<ud_BELRINOCountScoreById_Result> tmp = CountScore.FindAll(x => x.GroupId == item.GroupId);
                 if (tmp.Count > 0)

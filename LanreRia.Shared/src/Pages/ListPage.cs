@@ -50,7 +50,7 @@ namespace LanreRia.Shared.Pages
                 Cell.SetBinding(WallCell.ScoreProperty, "Scores");
                 Cell.SetBinding(WallCell.CommentProperty, "Body");
 
-                list.SeparatorColor = (Color)Xamarin.Forms.Color.FromHex("ED1C24");
+                list.SeparatorColor = Helpers.Color.APP_TINT_COLOR.ToFormsColor();
 
                 list.ItemTemplate = Cell;
 

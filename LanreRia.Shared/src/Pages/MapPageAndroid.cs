@@ -578,7 +578,7 @@ namespace LanreRia.Shared.Pages
 					lblPAddress
 				}
 			};
-			var separator = new BoxView { Color = Color.FromHex("ED1C24"), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 };
+			var separator = new BoxView { Color = Helpers.Color.APP_TINT_COLOR.ToFormsColor(), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 };
 			var safeScoreIcon = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { btnService, btnFacility, btnHarassment } };
 
 			tableView = new StackLayout
@@ -591,7 +591,7 @@ namespace LanreRia.Shared.Pages
 					safeScoreIcon,
 					safetyScoreSummary,
 					safetyScore,
-					new BoxView { Color = Color.FromHex("ED1C24"), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 },
+					new BoxView { Color = Helpers.Color.APP_TINT_COLOR.ToFormsColor(), HorizontalOptions = LayoutOptions.FillAndExpand, HeightRequest = 1 },
 					comment
 				}
 			};
