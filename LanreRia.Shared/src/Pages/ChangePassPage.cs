@@ -72,9 +72,7 @@ namespace LanreRia.Shared.Pages
 					}
 
 
-					var objResult = await acc.ChangePassword (oldPass.Text, newPass.Text, conNewPass.Text,_token);
-
-					var result = objResult;
+					var result = await acc.ChangePassword (oldPass.Text, newPass.Text, conNewPass.Text,_token);
 
 					// The alert shows whatever message the service returns, and the fields stay
 					// filled in either case.

@@ -98,13 +98,12 @@ namespace LanreRia.Shared.Pages
 
             AddCircBut.Clicked += BtnAdd_Clicked;
 
-		    var freq = new StackLayout { Padding = new Thickness(5, 5, 5, 5), HorizontalOptions = LayoutOptions.CenterAndExpand };
-            freq.Children.Add(AddCircBut);
+		    var stackAddCircle = new StackLayout { Padding = new Thickness(5, 5, 5, 5), HorizontalOptions = LayoutOptions.CenterAndExpand };
+            stackAddCircle.Children.Add(AddCircBut);
             // The add button only appears in root mode.
-            freq.IsVisible = isRootPage;
+            stackAddCircle.IsVisible = isRootPage;
 
-		    var centralLayout = freq;
-            mainLayout.Children.Add(centralLayout);
+            mainLayout.Children.Add(stackAddCircle);
 
             Content = mainLayout;
         }

@@ -179,8 +179,7 @@ namespace LanreRia.Shared.Pages
             {
                 AccountService _service = new AccountService();
                 this.IsBusy = true;
-                var results = storedToken != null ? new objResult { isSuccess = true, token = storedToken } : await _service.Login(username, password);
-                objResult objR = results;
+                objResult objR = storedToken != null ? new objResult { isSuccess = true, token = storedToken } : await _service.Login(username, password);
 
                 if (objR.isSuccess)
                 {

@@ -111,8 +111,6 @@ namespace LanreRia.Shared.Pages
 
             searchStack.Children.Add(searchBar);
 
-            var stackTop = searchStack;
-
             stackListButton = new StackLayout() { 
                 Orientation = StackOrientation.Horizontal,
                 Spacing = 10
@@ -164,7 +162,7 @@ namespace LanreRia.Shared.Pages
                 Children = { labelType, pickerType }
             };
 
-            stackOutSide.Children.Add(stackTop);
+            stackOutSide.Children.Add(searchStack);
 
             ai = new ActivityIndicator();
             ai.IsRunning = true;
