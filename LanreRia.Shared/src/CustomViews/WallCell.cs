@@ -159,14 +159,14 @@ namespace LanreRia.Shared.CustomViews
             // skips groups that have no matching results.
             foreach (var item in dataEvaluation)
             {
-                List<ud_BELRINOCountScoreById_Result> tmp = CountScore.FindAll(x => x.GroupId == item.GroupId);
-                if (tmp.Count > 0)
+                List<ud_BELRINOCountScoreById_Result> groupScores = CountScore.FindAll(x => x.GroupId == item.GroupId);
+                if (groupScores.Count > 0)
                 {
                     var layout = new StackLayout() { Orientation = StackOrientation.Horizontal };
                     var name = new Label() { Text = item.Name, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.EndAndExpand, FontSize=14 };
                     // Total of all counts in this group, used as the denominator for the pie
                     // slices and as the number shown for group 3.
-                    var count = tmp.Sum(x => x.CountScore);
+                    var count = groupScores.Sum(x => x.CountScore);
 
                     // GroupId 3 gets a numeric total instead of a chart.
                     if (item.GroupId != 3)
@@ -175,7 +175,7 @@ namespace LanreRia.Shared.CustomViews
                         // Counts are summed per score and ordered ascending, so the slices come
                         // out as score 1, 2, 3. Example: rows with score 1 count 2, score 2 count
                         // 1 and score 3 count 1 give totals 2, 1 and 1 against a group count of 4.
-                        foreach (var i in tmp.GroupBy(info => info.Score).Select(g => new { Score = g.Key, Count = g.Sum(x => x.CountScore) }).OrderBy(x => x.Score))
+                        foreach (var i in groupScores.GroupBy(info => info.Score).Select(g => new { Score = g.Key, Count = g.Sum(x => x.CountScore) }).OrderBy(x => x.Score))
                         {
                             // Score 2 is yellow, score 3 is green, and any other score falls back
                             // to red.
