@@ -155,16 +155,7 @@ namespace LanreRia.Shared.Pages
 
         void LoadPeopleInCircle()
         {
-            var mapPage = Detail as MasterPage;
-            if (mapPage != null)
-            {
-                mapPage.Map.LoadData(currentCircleId);
-            }
-            else
-            {
-                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                mapPage.Map.LoadData(currentCircleId);
-            }
+            ShownMasterPage().Map.LoadData(currentCircleId);
         }
 
         public async void ShowAlertPage()
@@ -262,31 +253,21 @@ namespace LanreRia.Shared.Pages
             }
             
             // Runs after the group is chosen, so the map receives the same id the wall was given.
-            var mapPage = Detail as MasterPage;
-            if (mapPage != null)
-            {
-                mapPage.Map.LoadData(currentCircleId);
-            }
-            else
-            {
-                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                mapPage.Map.LoadData(currentCircleId);
-            }
+            ShownMasterPage().Map.LoadData(currentCircleId);
 
             LoadNotifications();
         }
         void LoadWall(Guid circleId)
         {
-            var masterpage = Detail as MasterPage;
-            if (masterpage != null)
-            {
-                masterpage.List.CircleId = circleId.ToString();
-            }
-            else
-            {
-                Detail = masterpage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                masterpage.List.CircleId = circleId.ToString();
-            }
+            ShownMasterPage().List.CircleId = circleId.ToString();
+        }
+
+        /// <summary>The shown MasterPage; when Detail is another page, a new one on the first menu item replaces it.</summary>
+        MasterPage ShownMasterPage()
+        {
+            if (!(Detail is MasterPage masterPage))
+                Detail = masterPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
+            return masterPage;
         }
         
         /// <summary>
@@ -404,17 +385,8 @@ namespace LanreRia.Shared.Pages
 
         public async void LoadPlaceDetail(Result result)
         {
-            var mapPage = Detail as MasterPage;
-            if (mapPage != null)
-            {
-                // Hands the chosen search result to the map page, which places it.
-                mapPage.LoadPlaceByLatLng(result);
-            }
-            else
-            {
-                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                mapPage.LoadPlaceByLatLng(result);
-            }
+            // Hands the chosen search result to the map page, which places it.
+            ShownMasterPage().LoadPlaceByLatLng(result);
         }       
 
         /// <summary>
@@ -422,33 +394,15 @@ namespace LanreRia.Shared.Pages
         /// </summary>
         public async void LoadPlaceByType(List<Result> results, string SearchType)
         {
-            var mapPage = Detail as MasterPage;
-            if (mapPage != null)
-            {
-                // Passes the results and their type unchanged to the map.
-                mapPage.Map.SearchPlaceByType(results, SearchType);
-            }
-            else
-            {
-                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                mapPage.Map.SearchPlaceByType(results, SearchType);
-            }
+            // Passes the results and their type unchanged to the map.
+            ShownMasterPage().Map.SearchPlaceByType(results, SearchType);
         }
 
         public async void LoadMyPlace()
         {
-            var mapPage = Detail as MasterPage;
-            if (mapPage != null)
-            {
-                // SearchMyPlace receives a new empty list each time.
-                List<Result> results = new List<Result>();
-                mapPage.Map.SearchMyPlace(results);
-            }
-            else
-            {
-                Detail = mapPage = new MasterPage(optionsPage.Menu.ItemsSource.Cast<OptionItem>().First(), this);
-                mapPage.Map.SearchMyPlace(new List<Result>());
-            }
+            // SearchMyPlace receives a new empty list each time.
+            List<Result> results = new List<Result>();
+            ShownMasterPage().Map.SearchMyPlace(results);
         }   
         
         /// <summary>
